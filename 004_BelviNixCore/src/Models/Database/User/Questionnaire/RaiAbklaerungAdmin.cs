@@ -1,0 +1,10 @@
+namespace BelviNix.Core.Models.Database.User.Questionnaire
+{
+	/// <summary>
+	/// Answer table for Admin assessments; its fields come from BasisAbklaerung.
+	/// </summary>
+	public class RaiAbklaerungAdmin : BasisAbklaerung
+	{
+
+	}
+}
