@@ -50,7 +50,7 @@ namespace Prinonor.ContentModel.Threading
             foreach (var element in inList)
             {
                 // Cancellation stops the producer; workers also observe the same token.
-                await workCollection.TryAddAsync(new Work(index++, element), ct).AnyContext();
+                await workCollection.AddAsync(new Work(index++, element), ct).AnyContext();
             }
             // Lets OutputAvailableAsync return false once drained, so workers exit.
             workCollection.CompleteAdding();
@@ -129,11 +129,16 @@ namespace Prinonor.ContentModel.Threading
                 var progress = new ImmediateProgress<ProgressState>(SetProgress);
                 while (await asyncCollection.OutputAvailableAsync(_ct).AnyContext())
                 {
-                    var tryTakeResult = await asyncCollection.TryTakeAsync(_ct).AnyContext();
-                    if (!tryTakeResult.Success)
+                    Work work;
+                    try
+                    {
+                        work = await asyncCollection.TakeAsync(_ct).AnyContext();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // Another worker took the last element after both saw output available.
                         break;
-
-                    var work = tryTakeResult.Item;
+                    }
                     await _func.Run(work.Param, _ct, progress).AnyContext();
                     // Counted before clearing the sub-state so a concurrent aggregate never loses
                     // the finished element entirely.
