@@ -26,6 +26,12 @@ namespace BelviNix.Core
 
         public static class Network
         {
+            /// <summary>
+            /// The portal that names a company's backend; the environment variable
+            /// BELVINIX_PORTAL_URL overrides it.
+            /// </summary>
+            public const string PortalUrl = "http://localhost:5080/portal";
+
             public static class HeaderValues
             {
                 /// <summary>

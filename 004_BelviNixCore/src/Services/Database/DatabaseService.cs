@@ -1,9 +1,11 @@
 using System;
 using System.Threading.Tasks;
 using Prinonor.Common;
+using Prinonor.Common.Debugging;
 using Prinonor.Common.Extensions;
 using Prinonor.Common.Sqlite.Database;
 using Prinonor.Common.Sqlite.Services;
+using Prinonor.Common.Sqlite.Utils.SqlLogger;
 using Prinonor.EntityModel.Sqlite.Transactional;
 using Nito.AsyncEx;
 
@@ -45,6 +47,8 @@ namespace BelviNix.Core.Services.Database
                     // The schema is applied before the connection is returned, so callers never
                     // see an unmigrated database.
                     await _databaseProvider.ApplySchema(_appSchemaManager.MainManager).AnyContext();
+                    // From now on log entries also go to the main database's log table.
+                    Logger.AddWriter(new SqlLogWriter(connection));
                 }
 
                 return connection;

@@ -6,7 +6,6 @@ using Prinonor.Common.Extensions;
 using Prinonor.Common.Sqlite.Database;
 using Prinonor.Common.Sqlite.Utils.SqlLogger;
 using BelviNix.Core.Models.Database.Main;
-using BelviNix.Core.Localization;
 using BelviNix.Core.Services.Database;
 using BelviNix.Core.Extensions;
 

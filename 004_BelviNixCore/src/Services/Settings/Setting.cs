@@ -64,4 +64,20 @@ namespace BelviNix.Core.Services.Settings {
             return Default;
         }
     }
+
+    /// <summary>
+    /// Represents an integer setting.
+    /// </summary>
+    public class IntSetting : Setting {
+        public IntSetting(string key, int defaultValue = 0) : base(key, defaultValue) {
+        }
+
+        internal override object Get(string value) {
+            if (int.TryParse(value, out int result)) {
+                return result;
+            }
+
+            return Default;
+        }
+    }
 }

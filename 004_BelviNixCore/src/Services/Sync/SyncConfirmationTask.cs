@@ -5,7 +5,6 @@ using Prinonor.Common;
 using Prinonor.Common.Net.Http;
 using Prinonor.ContentModel.Progress;
 using Prinonor.ContentModel.Threading;
-using Prinonor.Questionnaire.Report;
 using BelviNix.Core.Models.Network;
 using Prinonor.Common.Extensions;
 using Newtonsoft.Json;

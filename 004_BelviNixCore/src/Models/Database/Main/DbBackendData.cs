@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using Prinonor.Common.Mono;
 using BelviNix.Core.Models.Network;
 using SQLite;
 
