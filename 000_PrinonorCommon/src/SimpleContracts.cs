@@ -34,5 +34,14 @@ namespace Prinonor.Common
             RequiresNotNull(value, name);
             return value;
         }
+
+        /// <summary>
+        /// For callers that import the class with "using static", which does not make extension
+        /// methods callable by their simple name.
+        /// </summary>
+        public static T NotNull<T>(T value)
+        {
+            return NotNull(value, null);
+        }
     }
 }

@@ -3,11 +3,7 @@ using Prinonor.Common;
 using Prinonor.Common.Debugging;
 using Prinonor.Questionnaire.Blueprint;
 using BelviNix.Core.Models.Database.User.Questionnaire;
-using BelviNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireFloatInput;
-using BelviNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireRadioButton;
-using BelviNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireSingleCheckbox;
-using BelviNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireTextInput;
-using BelviNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireTextOutput;
+using BelviNix.Core.Models.ViewItems.Questionnaire.Items;
 
 namespace BelviNix.Core.Preparer
 {

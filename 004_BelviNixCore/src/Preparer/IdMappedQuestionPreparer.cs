@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using Prinonor.Common;
 using Prinonor.Questionnaire.Blueprint;
@@ -9,7 +10,7 @@ namespace BelviNix.Core.Preparer
     /// Chooses a preparer by question Id. Ids with no mapping return null so an outer preparer can
     /// take over.
     /// </summary>
-    public class IdMappedQuestionPreparer : IQuestionPreparer
+    public class IdMappedQuestionPreparer : IQuestionPreparer, IEnumerable<KeyValuePair<long, IQuestionPreparer>>
     {
         private readonly IDictionary<long, IQuestionPreparer> _preparerMapping;
 
@@ -35,6 +36,9 @@ namespace BelviNix.Core.Preparer
             // A null preparer can be stored here, and Prepare would then throw for that id.
             _preparerMapping[id] = preparer;
         }
+
+        public IEnumerator<KeyValuePair<long, IQuestionPreparer>> GetEnumerator() => _preparerMapping.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => _preparerMapping.GetEnumerator();
 
         public IEnumerable<IQuestionnaireEntryBlueprint> Prepare(BasisFrage rawQuestion, BasisAbklaerung rawAnswer, QuestionnairePrepareParameter parameter)
         {

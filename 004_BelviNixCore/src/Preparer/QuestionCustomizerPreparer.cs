@@ -17,6 +17,11 @@ namespace BelviNix.Core.Preparer
             _matchers.Add(matcher);
         }
 
+        // The two-argument forms let the preparers use "{ matcher, preparer }" initializers.
+        public void Add(IQuestionMatcher matcher, IQuestionPreparer preparer) => this[matcher] = preparer;
+        public void Add((string location, string text) matcher, IQuestionPreparer preparer) => this[matcher] = preparer;
+        public void Add(string matcher, IQuestionPreparer preparer) => this[matcher] = preparer;
+
         /// <summary>
         /// These indexers are set-only and always append. Assigning the same matcher twice leaves
         /// the earlier entry in effect, because lookup stops at the first match.

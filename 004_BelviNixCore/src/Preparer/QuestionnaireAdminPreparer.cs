@@ -9,7 +9,7 @@ using Prinonor.Questionnaire.Blueprint;
 using Prinonor.Questionnaire.Validation;
 using BelviNix.Core.Models.ViewItems.Questionnaire;
 using BelviNix.Core.Models.ViewItems.Questionnaire.Items;
-using BelviNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireDateInput;
+using static BelviNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireDateInput;
 using BelviNix.Core.Preparer.QuestionMatcher;
 using BelviNix.Core.Preparer.QuestionMatcher.ContentTypeMatcher;
 

@@ -3,7 +3,7 @@ using Prinonor.Questionnaire.Blueprint;
 using BelviNix.Core.Models.Database;
 using BelviNix.Core.Models.Database.User.Questionnaire;
 using BelviNix.Core.Models.ViewItems.Questionnaire.Items;
-using BelviNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireDateInput;
+using static BelviNix.Core.Models.ViewItems.Questionnaire.Items.QuestionnaireDateInput;
 using BelviNix.Core.Preparer.QuestionMatcher;
 using BelviNix.Core.Preparer.QuestionMatcher.ContentTypeMatcher;
 
@@ -34,14 +34,14 @@ namespace BelviNix.Core.Preparer
                         {2, new ActionQuestionPreparer(new Blueprint())},
                         {207, new ActionQuestionPreparer(Blueprints.PersonalFunctionAduaMds)},
                         {206, new ActionQuestionPreparer(Blueprints.Signature)},
-                        {202, new ActionQuestionPreparer(Blueprints.AutfillDate)},
-                        {205, new ActionQuestionPreparer(Blueprints.AutfillDate)}
+                        {202, new ActionQuestionPreparer(new AutofillBlueprint())},
+                        {205, new ActionQuestionPreparer(new AutofillBlueprint())}
                     },
                     new QuestionCustomizerPreparer
                     {
                         {"L1a", new ActionQuestionPreparer(Blueprints.NumberBetweenWarning(100, 190, false, "questionnaire_mds_validation_l1a"))},
                         {"L1b", new ActionQuestionPreparer(Blueprints.NumberBetweenWarning(40, 100, false, "questionnaire_mds_validation_l1b"))},
-                        {"P1", new ActionQuestionPreparer(Blueprints.SingleDigitMedicinIntInput)},
+                        {"P1", new ActionQuestionPreparer(Blueprints.SingleDigitInt)},
                         {"S2", new ActionQuestionPreparer(Blueprints.Signature)},
                         {new DetailedDefinitionMatcher(), new ActionQuestionPreparer(Blueprints.DetailedDefinition)},
                         {new EmptyTitleMatcher(), new SkipQuestionPreparer()},

@@ -36,7 +36,7 @@ namespace BelviNix.Core.Preparer
                     {
                         {"K1a", new ActionQuestionPreparer(Blueprints.NumberBetweenWarning(100, 190, false, "questionnaire_mds_validation_l1a"))},
                         {"K1b", new ActionQuestionPreparer(Blueprints.NumberBetweenWarning(40, 100, false, "questionnaire_mds_validation_l1b"))},
-                        {("A1a", "iA1c"), new ActionQuestionPreparer(Blueprints.LastNameToExt1)},
+                        {("A1a", "iA1c"), new ActionQuestionPreparer(Blueprints.LastNameInExtension1)},
                         {("A1b", "iA1a"), new ActionQuestionPreparer(Blueprints.FirstNameToExt1)},
                         
                         {new DetailedDefinitionMatcher(), new ActionQuestionPreparer(Blueprints.DetailedDefinition)},

@@ -9,7 +9,6 @@ using BelviNix.Core.Models.ViewItems.Questionnaire.Merged.Interfaces;
 using BelviNix.Core.Models.ViewItems.Questionnaire.Validators;
 using Prinonor.MvvmCross.Plugins.Localisation;
 using Prinonor.Questionnaire.MvvmCross.Fields;
-using Prinonor.Questionnaire.MvvmCross.FieldProperties;
 using Prinonor.Questionnaire.Validation;
 using System;
 using System.Globalization;
@@ -49,13 +48,13 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
         /// set happens before the change handler is attached, so building the field never calls the
         /// update action.
         /// </summary>
-        public QuestionnaireDateInput(BasisFrage rawQuestion, BasisAbklaerung rawAnswer, AnswerSource source, Action updateAction, Prinonor.Questionnaire.Instance.IQuestionnaireEntry parent) : base(parent, Parse(rawAnswer.Wert))
+        public QuestionnaireDateInput(BasisFrage rawQuestion, BasisAbklaerung rawAnswer, AnswerSource source, Action updateAction, Prinonor.Questionnaire.Instance.IQuestionnaireEntry parent) : base(parent, Parse(source.Get(rawAnswer)))
         {
             Source = source.NotNull();
             RawQuestion = rawQuestion;
             RawAnswer = rawAnswer;
             _updateAction = updateAction;
-            Value.Value = Parse(rawAnswer.Wert);
+            Value.Value = Parse(source.Get(rawAnswer));
             Value.ImmediateChanged += Value_Changed;
             if (RawQuestion.Muss)
                 Value.AddValidator(new MandatoryFieldValidator<DateTime?>("questionnaire_general_FieldMustNotBeEmpty"));

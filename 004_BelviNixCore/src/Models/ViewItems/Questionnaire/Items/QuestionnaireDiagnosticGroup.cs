@@ -57,9 +57,9 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
             }
             else if ("1".Equals(MainQuestion.Value.Value))
             {
-                // Nothing here checks the count first. Each time the answer becomes "1", the
-                // dependent field is added again.
-                Add(_dependentQuestion);
+                // Only added when it is not shown yet, e.g. after "1", cleared, "1" again.
+                if (Count == 1)
+                    Add(_dependentQuestion);
             }
         }
 

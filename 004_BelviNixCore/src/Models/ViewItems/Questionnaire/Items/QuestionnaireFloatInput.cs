@@ -20,7 +20,7 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
 
         public AnswerSource Source { get; set; }
 
-        public QuestionnaireFloatInput(BasisFrage rawQuestion, BasisAbklaerung rawAnswer, AnswerSource answerSource, Action updateAction, List<IValueValidator<float?>> warningValidators, Prinonor.Questionnaire.Instance.IQuestionnaireEntry parent) : base(parent, "questionnaire_validation_novalue", rawAnswer.Wert)
+        public QuestionnaireFloatInput(BasisFrage rawQuestion, BasisAbklaerung rawAnswer, AnswerSource answerSource, Action updateAction, List<IValueValidator<float?>> warningValidators, Prinonor.Questionnaire.Instance.IQuestionnaireEntry parent) : base(parent, "questionnaire_validation_novalue", answerSource.Get(rawAnswer))
         {
             Source = answerSource.NotNull();
             RawQuestion = rawQuestion;

@@ -19,7 +19,7 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
 
         public AnswerSource Source { get; set; }
 
-        public QuestionnaireIntInput(BasisFrage rawQuestion, BasisAbklaerung rawAnswer, AnswerSource source, Action updateAction, List<IValueValidator<int?>> warningValidators, Prinonor.Questionnaire.Instance.IQuestionnaireEntry parent) : base(parent, "questionnaire_validation_novalue", rawAnswer.Wert)
+        public QuestionnaireIntInput(BasisFrage rawQuestion, BasisAbklaerung rawAnswer, AnswerSource source, Action updateAction, List<IValueValidator<int?>> warningValidators, Prinonor.Questionnaire.Instance.IQuestionnaireEntry parent) : base(parent, "questionnaire_validation_novalue", source.Get(rawAnswer))
         {
             RawQuestion = rawQuestion.NotNull();
             RawAnswer = rawAnswer.NotNull();
