@@ -32,6 +32,9 @@ namespace BelviNix.Core
 
                 // HttpProvider:
                 Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ITallevioHttpProvider, TallevioHttpProvider>();
+
+                // Company registration while no backend is stored, staff login after that.
+                RegisterCustomAppStart<AppStart>();
             }
         }
 

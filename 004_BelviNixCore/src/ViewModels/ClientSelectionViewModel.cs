@@ -5,7 +5,7 @@ using Prinonor.Common.Collection;
 using Prinonor.Common.Debugging;
 using Prinonor.Common.Extensions;
 using Prinonor.Common.MvvmCross.Collections;
-using Prinonor.Common.SimpleContracts;
+using static Prinonor.Common.SimpleContracts;
 using Prinonor.ContentModel.Threading;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;

@@ -7,7 +7,7 @@ using MvvmCross.Plugin.FieldBinding;
 using BelviNix.Core.Commands;
 using BelviNix.Core.Exceptions;
 using Prinonor.Common.Debugging;
-using Prinonor.Common.SimpleContracts;
+using static Prinonor.Common.SimpleContracts;
 using Prinonor.Common.Extensions;
 using BelviNix.Core.Models.Network;
 using BelviNix.Core.Services;

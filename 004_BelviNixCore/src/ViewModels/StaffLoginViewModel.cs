@@ -1,7 +1,6 @@
 using Prinonor.Common;
 using Prinonor.Common.Debugging;
 using Prinonor.Common.Extensions;
-using Prinonor.Common.MvvmCross.Fields;
 using Prinonor.Common.Net.Http;
 using Prinonor.Common.Types.DeviceInfo;
 using MoreLinq;
@@ -12,13 +11,13 @@ using MvvmCross.ViewModels;
 using BelviNix.Core.Commands;
 using BelviNix.Core.Exceptions;
 using BelviNix.Core.Models.Database.Main;
-using BelviNix.Core.Models.Json.Csl;
 using BelviNix.Core.Services;
 using BelviNix.Core.Services.Password;
 using BelviNix.Core.Services.Settings;
 using BelviNix.Core.ViewModels.Base;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace BelviNix.Core.ViewModels

@@ -1,6 +1,5 @@
 using BelviNix.Core.ViewModels.Base;
 using System.Threading.Tasks;
-using Prinonor.Common.MvvmCross.Fields;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.FieldBinding;
 using BelviNix.Core.Services.Sync;
@@ -12,7 +11,6 @@ using BelviNix.Core.Commands;
 using Prinonor.Common.Extensions;
 using Prinonor.Common.Net.Http;
 using System.Net;
-using BelviNix.Core.Database.Main.Repository;
 using BelviNix.Core.Exceptions;
 using Prinonor.Common.Debugging;
 using BelviNix.Core.Models.Database.Main;
@@ -21,7 +19,6 @@ using MvvmCross;
 using MvvmCross.ViewModels;
 using System.ComponentModel;
 using MvvmCross.Plugin.Messenger;
-using BelviNix.Core.Models.Portal;
 
 namespace BelviNix.Core.ViewModels
 {
@@ -213,14 +210,14 @@ namespace BelviNix.Core.ViewModels
             if (_parameter.State == State.OnLogin)
             {
                 await _navigationService.Close(this).AnyContext();
-                await _navigationService.Navigate<MainViewModel>().AnyContext();
+                await _navigationService.Navigate<ClientSelectionViewModel>().AnyContext();
             }
             else if (_parameter.State == State.OnLogout)
             {
                 await _staffService.Logout().AnyContext();
 
                 await _navigationService.Close(this).AnyContext();
-                await _navigationService.Navigate<LoginViewModel>().AnyContext();
+                await _navigationService.Navigate<StaffLoginViewModel>().AnyContext();
             }
             else if (_parameter.State == State.AutoClose)
             {

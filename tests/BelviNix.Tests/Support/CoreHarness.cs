@@ -1,22 +1,25 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using BelviNix.Backend;
+using BelviNix.Core;
 using BelviNix.Core.Services;
-using BelviNix.Core.Services.Database;
 using BelviNix.Core.Services.Password;
-using BelviNix.Core.Services.Questionnaire;
-using BelviNix.Core.Services.Settings;
 using BelviNix.Core.Services.Sync;
 using MvvmCross;
 using MvvmCross.Base;
+using MvvmCross.Localization;
+using MvvmCross.Navigation;
+using MvvmCross.Plugin.JsonLocalization;
+using MvvmCross.ViewModels;
 using MvvmCross.Plugin.Messenger;
 using Prinonor.Common.Net.Http;
 using Prinonor.Common.Sqlite.Configurations;
-using Prinonor.Common.Sqlite.Services;
 using Prinonor.Common.Types.DeviceInfo;
+using Prinonor.MvvmCross.Plugins.Localisation;
 using Xamarin.Essentials;
 
 namespace BelviNix.Tests.Support
@@ -50,7 +53,7 @@ namespace BelviNix.Tests.Support
             ioc.RegisterSingleton(new HttpClientProvider());
             ioc.RegisterSingleton<IDeviceInfoProvider>(new TestDevice());
             ioc.RegisterSingleton<IMvxMessenger>(new MvxMessenger());
-            RegisterServices();
+            InitializeApp();
         }
 
         public string Folder { get; }
@@ -59,22 +62,40 @@ namespace BelviNix.Tests.Support
 
         public static T Get<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
 
-        private static void RegisterServices()
+        public static MvxNavigationService Navigation => (MvxNavigationService)Get<IMvxNavigationService>();
+
+        /// <summary>
+        /// What Setup registers around App.Initialize: the navigation service and the texts.
+        /// </summary>
+        private static void InitializeApp()
         {
             var ioc = Mvx.IoCProvider;
-            ioc.ConstructAndRegisterSingleton<IAppSchemaManager, AppSchemaManager>();
-            ioc.LazyConstructAndRegisterSingleton<IDatabaseConnectionService, DatabaseConnectionService>();
-            ioc.LazyConstructAndRegisterSingleton<IDatabaseService, DatabaseService>();
-            ioc.ConstructAndRegisterSingleton<ICryptService, AESThenHMACCryptService>();
-            ioc.LazyConstructAndRegisterSingleton<IPasswordService, PasswordService>();
-            ioc.LazyConstructAndRegisterSingleton<IAppSettingsService, AppSettingsService>();
-            ioc.LazyConstructAndRegisterSingleton<ITallevioHttpProvider, TallevioHttpProvider>();
-            ioc.LazyConstructAndRegisterSingleton<ICompanyRegistrationService, CompanyRegistrationService>();
-            ioc.LazyConstructAndRegisterSingleton<IStaffService, StaffService>();
-            ioc.LazyConstructAndRegisterSingleton<IPatientService, PatientService>();
-            ioc.ConstructAndRegisterSingleton<ISyncSettings, SyncSettings>();
-            ioc.LazyConstructAndRegisterSingleton<ISyncService, SyncService>();
-            ioc.LazyConstructAndRegisterSingleton<IQuestionnaireService, QuestionnaireService>();
+            ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService());
+            var app = new App();
+            ioc.RegisterSingleton<IMvxApplication>(app);
+            app.Initialize();
+            var texts = ioc.IoCConstruct<TextProviderBuilder>();
+            texts.LoadResources("de-CH");
+            ioc.RegisterSingleton<IMvxTextProviderBuilder>(texts);
+            ioc.RegisterSingleton<IMvxTextProvider>(texts.TextProvider);
+        }
+
+        public static string Text(string key) => Get<IMvxTextProvider>().GetText(null, null, key);
+
+        /// <summary>
+        /// Waits until a screen of the given type is on top and returns it.
+        /// </summary>
+        public static async Task<T> Screen<T>() where T : class
+        {
+            for (var i = 0; i < 300; i++)
+            {
+                if (Navigation.Stack.LastOrDefault() is T screen)
+                {
+                    return screen;
+                }
+                await Task.Delay(20);
+            }
+            throw new TimeoutException($"{typeof(T).Name} did not open; on top: {Navigation.Stack.LastOrDefault()?.GetType().Name}");
         }
 
         /// <summary>
