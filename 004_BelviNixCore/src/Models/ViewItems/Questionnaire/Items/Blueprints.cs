@@ -26,7 +26,7 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
         /// A date that must lie at least the given number of years back, e.g. a birth date.
         /// </summary>
         public static PrepareAction Age(int minimumYears)
-            => (q, a, p) => new QuestionnaireDateInput.Blueprint { Validators = { new MinimumAgeValidator(minimumYears, "questionnaire_validation_age") } };
+            => (q, a, p) => new QuestionnaireDateInput.Blueprint { Validators = { new MinimumAgeValidator(minimumYears, "questionnaire_admin_validation_bb5age") } };
 
         public static IQuestionnaireEntryBlueprint SingleDigitInt(BasisFrage q, BasisAbklaerung a, QuestionnairePrepareParameter p)
             => new QuestionnaireIntInput.Blueprint();
@@ -71,9 +71,9 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
         public static IEnumerable<IQuestionnaireEntryBlueprint> SurnameLastnameFallnummer(BasisFrage q, BasisAbklaerung a, QuestionnairePrepareParameter p)
             => new[]
             {
-                new QuestionnaireTextInput.Blueprint { DefaultValue = p.Patient.Firstname, Source = AnswerSource.Extension1, TitleKey = "questionnaire_general_firstname" },
+                new QuestionnaireTextInput.Blueprint { DefaultValue = p.Patient.Firstname, Source = AnswerSource.Extension1, TitleKey = "questionnaire_general_surname" },
                 new QuestionnaireTextInput.Blueprint { DefaultValue = p.Patient.Lastname, Source = AnswerSource.Extension2, TitleKey = "questionnaire_general_lastname" },
-                new QuestionnaireTextInput.Blueprint { Source = AnswerSource.Fallnummer, TitleKey = "questionnaire_general_casenumber" },
+                new QuestionnaireTextInput.Blueprint { Source = AnswerSource.Fallnummer, TitleKey = "questionnaire_general_CaseNumber" },
             };
 
         public static IEnumerable<IQuestionnaireEntryBlueprint> DateAndText(BasisFrage q, BasisAbklaerung a, QuestionnairePrepareParameter p)
@@ -127,7 +127,7 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
         }
 
         private static QuestionnaireTextInput.Blueprint AdditionalText()
-            => new QuestionnaireTextInput.Blueprint { Source = AnswerSource.Extension2, TitleKey = "questionnaire_general_additionaltext" };
+            => new QuestionnaireTextInput.Blueprint { Source = AnswerSource.Extension2, TitleKey = "questionnaire_general_Remarks" };
 
         /// <summary>
         /// Blueprints inside a group are not seen by the preparer's loop, so they are bound here.

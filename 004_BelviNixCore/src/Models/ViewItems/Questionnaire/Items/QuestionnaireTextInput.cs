@@ -26,7 +26,7 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
             IsMultiLine = isMultiLine;
             MaxLength = maxLength;
             Value.ImmediateChanged += (sender, e) => _updateAction();
-            Value.AddValidator(new MaxLengthValidator(maxLength, "questionnaire_general_TextTooLongError"));
+            Value.AddValidator(new MaxLengthValidator(maxLength, "questionnaire_validation_maxlength"));
             if (RawQuestion.Muss)
                 Value.AddValidator(new MandatoryFieldValidator<string>("questionnaire_general_FieldMustNotBeEmpty"));
         }
