@@ -19,7 +19,6 @@ using ModernHttpClient;
 using Serilog;
 using BelviNix.Core;
 using BelviNix.Core.Services.Popup;
-using BelviNix.Core.Converter;
 using BelviNix.Droid.Converter;
 using BelviNix.Droid.Service.Popup;
 using Prinonor.MvvmCross.Plugins.Localisation;
@@ -28,9 +27,7 @@ using Prinonor.Common.Net.Http;
 using Prinonor.Common.Sqlite.Configurations;
 using Prinonor.Common.Debugging;
 using Prinonor.Common.MvvmCross;
-using Prinonor.Common.MvvmCross.Converters;
 using Prinonor.Common.MvvmCross.Droid.Providers;
-using Prinonor.Questionnaire.MvvmCross.Validation;
 using BelviNix.Droid.Presenter;
 
 namespace BelviNix.Droid

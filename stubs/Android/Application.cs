@@ -33,10 +33,12 @@ namespace Android.App
     public class Application : Context
     {
         /// <summary>
-        /// The constructor an app's subclass passes on; the handle means nothing here.
+        /// The constructor an app's subclass passes on; the handle means nothing here. As on a
+        /// phone, the app's private folder (SpecialFolder.Personal) exists once the app runs.
         /// </summary>
         public Application(IntPtr javaReference, JniHandleOwnership transfer)
         {
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
         }
 
         /// <summary>

@@ -101,7 +101,7 @@ namespace BelviNix.Core.ViewModels
             public string Title { get; }
             public QuestionnaireState State => Questionnaire.State;
 
-            public override string ToString() => $"{Title}: {State}";
+            public string DisplayName => $"{Title}: {State}";
         }
     }
 }
