@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using MvvmCross.Plugin.FieldBinding;
 using Prinonor.Common;
@@ -21,6 +22,7 @@ namespace BelviNix.Core.ViewModels
         private const int MaxEntries = 500;
 
         private readonly IDatabaseService _databaseService;
+        private int _loadCount;
 
         public readonly MvxBatchObservableCollection<SqlLogEntry> Items = new MvxBatchObservableCollection<SqlLogEntry>();
         public readonly INC<bool> Trace = new NC<bool>(false);
@@ -60,6 +62,7 @@ namespace BelviNix.Core.ViewModels
 
         private async Task Load()
         {
+            var load = Interlocked.Increment(ref _loadCount);
             var severities = Severities(Filter).Cast<object>().ToArray();
             var entries = await _databaseService.RunInMainTransaction(c =>
             {
@@ -68,7 +71,11 @@ namespace BelviNix.Core.ViewModels
                 var sql = $"select * from {table} where Severity in ({placeholders}) order by Timestamp desc, Id desc limit {MaxEntries}";
                 return c.QueryAsync<SqlLogEntry>(sql, severities);
             }).AnyContext();
-            Items.ReplaceWith(entries);
+            // A filter changed meanwhile has started a newer load, whose entries count.
+            if (load == _loadCount)
+            {
+                Items.ReplaceWith(entries);
+            }
         }
 
         private static IEnumerable<int> Severities(LogFilterSelection filter)

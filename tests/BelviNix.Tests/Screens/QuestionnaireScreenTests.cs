@@ -2,10 +2,12 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BelviNix.Core.Models.ViewItems.Questionnaire.Items;
+using BelviNix.Core.Services.Database;
 using BelviNix.Core.Services.Questionnaire;
 using BelviNix.Core.ViewModels;
 using BelviNix.Tests.Support;
 using Prinonor.Common.Debugging;
+using Prinonor.Common.Sqlite.Utils.SqlLogger;
 using Prinonor.Questionnaire.Instance;
 using Xunit;
 
@@ -53,7 +55,8 @@ namespace BelviNix.Tests.Screens
 
             var remark = questionnaire.Items.OfType<QuestionnaireTextInput>().Last();
             remark.Value.Value = "Treppe steil";
-            await Task.Delay(BelviNix.Core.Constants.Questionnaire.SaveDelay * 2.5);
+            Assert.Equal(QuestionnaireState.New, (await CoreHarness.Get<IQuestionnaireService>().LoadSelectableQuestionnaire(815, QuestionnaireType.Hw)).State);
+            await CoreHarness.Eventually(async () => (await CoreHarness.Get<IQuestionnaireService>().LoadSelectableQuestionnaire(815, QuestionnaireType.Hw)).State != QuestionnaireState.New);
             Assert.Equal(QuestionnaireState.Unfinished, (await CoreHarness.Get<IQuestionnaireService>().LoadSelectableQuestionnaire(815, QuestionnaireType.Hw)).State);
 
             await questionnaire.NextCommand.ExecuteAsync();
@@ -80,9 +83,10 @@ namespace BelviNix.Tests.Screens
         public async Task LogScreenShowsTheSeveritiesSwitchedOn()
         {
             await LoginScreenTests.RegisterAndLogIn();
-            Logger.Error("failure shown");
             Logger.Debug("detail hidden");
-            await Task.Delay(300);
+            Logger.Error("failure shown");
+            var database = await CoreHarness.Get<IDatabaseService>().MainConnection();
+            await CoreHarness.Eventually(async () => await database.Table<SqlLogEntry>().CountAsync(e => e.Message == "failure shown") > 0);
 
             await CoreHarness.Navigation.Navigate<LogDisplayViewModel>();
             var log = await CoreHarness.Screen<LogDisplayViewModel>();
@@ -91,7 +95,7 @@ namespace BelviNix.Tests.Screens
 
             log.Error.Value = false;
             log.Debug.Value = true;
-            await Task.Delay(300);
+            await CoreHarness.Eventually(() => Task.FromResult(log.Items.Any(e => e.Message == "detail hidden")));
             Assert.DoesNotContain(log.Items, e => e.Message == "failure shown");
             Assert.Contains(log.Items, e => e.Message == "detail hidden");
         }

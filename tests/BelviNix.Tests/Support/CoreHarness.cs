@@ -83,6 +83,17 @@ namespace BelviNix.Tests.Support
         public static string Text(string key) => Get<IMvxTextProvider>().GetText(null, null, key);
 
         /// <summary>
+        /// Waits up to ten seconds for work the app finishes in the background.
+        /// </summary>
+        public static async Task Eventually(Func<Task<bool>> condition)
+        {
+            for (var i = 0; i < 500 && !await condition(); i++)
+            {
+                await Task.Delay(20);
+            }
+        }
+
+        /// <summary>
         /// Waits until a screen of the given type is on top and returns it.
         /// </summary>
         public static async Task<T> Screen<T>() where T : class
