@@ -19,12 +19,12 @@ namespace BelviNix.Droid.Converter
     }
 
     /// <summary>
-    /// Shows a date in the backend's format: the parameter "TALLEVIO_Date" gives the date alone,
-    /// anything else date and time.
+    /// Shows a date in the backend's format. The parameter is a date input's Format: the date
+    /// format ("…_Date") gives the date alone, the date-time format or none date and time.
     /// </summary>
     public class DateTimeToStringConverter : MvxValueConverter<DateTime, string>
     {
-        internal static string Format(object parameter) => "TALLEVIO_Date".Equals(parameter) ? Constants.TallevioDateFormat : Constants.TallevioDateTimeFormat;
+        internal static string Format(object parameter) => parameter is string format && format.EndsWith("_Date") ? Constants.TallevioDateFormat : Constants.TallevioDateTimeFormat;
 
         protected override string Convert(DateTime value, Type targetType, object parameter, CultureInfo culture)
             => value.ToString(Format(parameter), CultureInfo.InvariantCulture);

@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Runtime;
+using BelviNix.Core.Models.Database.User.Questionnaire;
+using BelviNix.Core.Models.ViewItems.Questionnaire;
+using BelviNix.Core.Models.ViewItems.Questionnaire.Items;
 using BelviNix.Core.Preparer;
 using BelviNix.Core.Services;
 using BelviNix.Core.Services.Popup;
@@ -74,10 +77,13 @@ namespace BelviNix.Tests.Droid
             var registry = Mvx.IoCProvider.Resolve<IMvxValueConverterRegistry>();
             object Convert(string name, object value, object parameter = null) => registry.Find(name).Convert(value, typeof(string), parameter, CultureInfo.InvariantCulture);
             var date = new DateTime(2024, 3, 5, 14, 7, 0);
+            var dateInput = new QuestionnaireDateInput(new RaiHwFrage(), new RaiAbklaerungHw(), AnswerSource.Wert, () => { }, null);
 
             Assert.Equal(false, Convert("BooleanInverter", true));
             Assert.Equal("05.3.2024 14:07", Convert("DateTimeToString", date));
-            Assert.Equal("05.3.2024", Convert("NullableDateTimeToString", (DateTime?)date, "TALLEVIO_Date"));
+            Assert.Equal("05.3.2024", Convert("NullableDateTimeToString", (DateTime?)date, dateInput.Format));
+            dateInput.IsDateTime = true;
+            Assert.Equal("05.3.2024 14:07", Convert("NullableDateTimeToString", (DateTime?)date, dateInput.Format));
             Assert.Equal(string.Empty, Convert("NullableDateTimeToString", null));
             Assert.Equal("Warnung", Convert("LogSeverityToString", LogSeverity.Warning));
             Assert.Equal("ic_questionnaire_locked", Convert("QuestionnaireStateToIcon", QuestionnaireState.Locked));
