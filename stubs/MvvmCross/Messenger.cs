@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using MvvmCross.Logging;
 
 namespace MvvmCross.Plugin.Messenger
@@ -53,16 +52,14 @@ namespace MvvmCross.Plugin.Messenger
     {
         MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Strong) where TMessage : MvxMessage;
         MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Strong) where TMessage : MvxMessage;
-        MvxSubscriptionToken SubscribeOnThreadPoolThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Strong) where TMessage : MvxMessage;
         void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage;
         void Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
-        bool HasSubscriptionsFor<TMessage>() where TMessage : MvxMessage;
     }
 
     /// <summary>
     /// Delivers a message to the subscribers of its exact runtime type: Subscribe and
     /// SubscribeOnMainThread (there is no UI thread here) on the publishing thread, so exceptions
-    /// reach the publisher; SubscribeOnThreadPoolThread on the thread pool (failures are logged).
+    /// reach the publisher.
     /// </summary>
     public class MvxMessenger : IMvxMessenger
     {
@@ -70,17 +67,12 @@ namespace MvvmCross.Plugin.Messenger
         private readonly Dictionary<Type, List<Subscription>> _subscriptions = new Dictionary<Type, List<Subscription>>();
 
         public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Strong) where TMessage : MvxMessage
-            => Add(deliveryAction, reference, false);
+            => Add(deliveryAction, reference);
 
         public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Strong) where TMessage : MvxMessage
-            => Add(deliveryAction, reference, false);
-
-        public MvxSubscriptionToken SubscribeOnThreadPoolThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Strong) where TMessage : MvxMessage
-            => Add(deliveryAction, reference, true);
+            => Add(deliveryAction, reference);
 
         public void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage => subscriptionToken?.Dispose();
-
-        public bool HasSubscriptionsFor<TMessage>() where TMessage : MvxMessage => Live(typeof(TMessage)).Count > 0;
 
         public void Publish<TMessage>(TMessage message) where TMessage : MvxMessage
         {
@@ -88,28 +80,19 @@ namespace MvvmCross.Plugin.Messenger
             {
                 throw new ArgumentNullException(nameof(message));
             }
-            foreach (var (subscription, action) in Live(message.GetType()))
+            foreach (var action in Live(message.GetType()))
             {
-                if (subscription.OnThreadPool)
-                {
-                    Task.Run(() => action(message)).ContinueWith(
-                        t => MvxInternalLog.Warn("Message delivery failed", t.Exception?.GetBaseException()),
-                        TaskContinuationOptions.OnlyOnFaulted);
-                }
-                else
-                {
-                    action(message);
-                }
+                action(message);
             }
         }
 
-        private MvxSubscriptionToken Add<TMessage>(Action<TMessage> deliveryAction, MvxReference reference, bool onThreadPool)
+        private MvxSubscriptionToken Add<TMessage>(Action<TMessage> deliveryAction, MvxReference reference)
         {
             if (deliveryAction == null)
             {
                 throw new ArgumentNullException(nameof(deliveryAction));
             }
-            var subscription = new Subscription { OnThreadPool = onThreadPool };
+            var subscription = new Subscription();
             var token = new MvxSubscriptionToken(() => Remove(typeof(TMessage), subscription), m => deliveryAction((TMessage)m));
             subscription.Strong = reference == MvxReference.Strong ? token : null;
             subscription.Weak = new WeakReference<MvxSubscriptionToken>(token);
@@ -138,15 +121,15 @@ namespace MvvmCross.Plugin.Messenger
         /// <summary>
         /// The subscriptions whose token is still alive (dropping those collected), with their actions.
         /// </summary>
-        private List<(Subscription, Action<object>)> Live(Type messageType)
+        private List<Action<object>> Live(Type messageType)
         {
-            var live = new List<(Subscription, Action<object>)>();
+            var live = new List<Action<object>>();
             lock (_lock)
             {
                 if (_subscriptions.TryGetValue(messageType, out var list))
                 {
                     list.RemoveAll(s => !s.Weak.TryGetTarget(out _));
-                    live.AddRange(list.Select(s => (s, s.Weak.TryGetTarget(out var token) ? token.DeliveryAction : null)).Where(t => t.Item2 != null));
+                    live.AddRange(list.Select(s => s.Weak.TryGetTarget(out var token) ? token.DeliveryAction : null).Where(a => a != null));
                 }
             }
             return live;
@@ -154,7 +137,6 @@ namespace MvvmCross.Plugin.Messenger
 
         private class Subscription
         {
-            public bool OnThreadPool;
             public MvxSubscriptionToken Strong;
             public WeakReference<MvxSubscriptionToken> Weak;
         }

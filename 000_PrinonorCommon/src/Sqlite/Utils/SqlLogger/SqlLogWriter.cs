@@ -30,17 +30,6 @@ namespace Prinonor.Common.Sqlite.Utils.SqlLogger
             }
         }
 
-        /// <summary>
-        /// Completes when every entry written so far has been stored or dropped.
-        /// </summary>
-        public Task WhenWritten()
-        {
-            lock (_lock)
-            {
-                return _last;
-            }
-        }
-
         private void Insert(SqlLogEntry entry)
         {
             try
