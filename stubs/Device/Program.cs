@@ -13,6 +13,8 @@
 // A screen is printed when one opens or closes and after each command:
 //   screen <view model type>, title <Title>, field <name> = <value>, text <name> = <value>,
 //   list <name>, item <n> = <text> (numbered across all lists), command <name>, end
+// Validation errors and log entries are shown through the app's registered converters,
+// radio options as their text and key.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,12 +27,16 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Android.App;
 using Android.Runtime;
+using BelviNix.Core.Models.ViewItems.Questionnaire.Items;
 using MvvmCross;
 using MvvmCross.Commands;
+using MvvmCross.Converters;
 using MvvmCross.Navigation;
 using MvvmCross.Platforms.Android.Core;
 using MvvmCross.Plugin.FieldBinding;
 using MvvmCross.ViewModels;
+using Prinonor.Common.Sqlite.Utils.SqlLogger;
+using Prinonor.Questionnaire.Validation;
 using Xamarin.Essentials;
 
 namespace Device
@@ -357,11 +363,23 @@ namespace Device
             var text = value switch
             {
                 null => "",
+                ValidationError error => Convert("ValidationErrorToString", error),
+                SqlLogEntry entry => $"{entry.Timestamp.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)} {Convert("LogSeverityToString", entry.Severity)} {entry.Message}",
+                QuestionnaireRadioButton.Option option => $"{option.Text} (key {option.Key})",
                 DateTime date => date.ToString(date.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture),
                 IFormattable formattable => formattable.ToString(null, CultureInfo.InvariantCulture),
                 _ => value.ToString() ?? ""
             };
             return text.Replace("\r", "").Replace("\n", "\\n");
+        }
+
+        /// <summary>
+        /// A value as the phone's layouts show it, through the app's registered converter.
+        /// </summary>
+        private static string Convert(string converterName, object value)
+        {
+            return (string)Mvx.IoCProvider.Resolve<IMvxValueConverterRegistry>().Find(converterName)
+                .Convert(value, typeof(string), null, CultureInfo.CurrentUICulture);
         }
 
         private static string Describe(Exception exception)

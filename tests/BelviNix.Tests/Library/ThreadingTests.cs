@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -77,20 +78,20 @@ namespace BelviNix.Tests.Library
         [Fact]
         public async Task DeferredTaskRestartsOnScheduleDuringDelay()
         {
-            var runs = 0;
+            var clock = Stopwatch.StartNew();
+            var ranAt = new TaskCompletionSource<long>(TaskCreationOptions.RunContinuationsAsynchronously);
             var task = new DeferredTask(ct =>
             {
-                Interlocked.Increment(ref runs);
+                ranAt.TrySetResult(clock.ElapsedMilliseconds);
                 return Task.CompletedTask;
-            }, TimeSpan.FromMilliseconds(600));
+            }, TimeSpan.FromMilliseconds(1500));
 
             task.Schedule();
             await Task.Delay(300);
+            var rescheduledAt = clock.ElapsedMilliseconds;
             task.Schedule();
-            await Task.Delay(400);
-            Assert.Equal(0, runs);
-            await Task.Delay(700);
-            Assert.Equal(1, runs);
+
+            Assert.True(await ranAt.Task >= rescheduledAt + 1400);
         }
 
         [Fact]
