@@ -152,10 +152,11 @@ namespace Prinonor.ContentModel.Threading
                     else
                     {
                         // Our own token was cancelled: either a reschedule during the delay (state
-                        // still WaitingForExecution) or Cancel (state Initial).
+                        // still WaitingForExecution, no source) or Cancel (state Initial, or a new
+                        // Dispatch already holds its own source after a following Schedule).
                         lock (_lock)
                         {
-                            if (_state != State.WaitingForExecution)
+                            if (_state != State.WaitingForExecution || _cancellationTokenSource != null)
                             {
                                 shouldReRun = false;
                                 // In a do-while, continue jumps to the condition, which is false

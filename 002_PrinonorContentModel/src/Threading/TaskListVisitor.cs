@@ -49,8 +49,13 @@ namespace Prinonor.ContentModel.Threading
             int index = 0;
             foreach (var element in inList)
             {
-                // Cancellation stops the producer; workers also observe the same token.
-                await workCollection.AddAsync(new Work(index++, element), ct).AnyContext();
+                // Cancellation stops the producer; workers also observe the same token. Once every
+                // worker has ended (a visitor failed in each), nothing takes from the full
+                // collection any more, so adding stops and the workers' failure is awaited below.
+                var add = workCollection.AddAsync(new Work(index++, element), ct);
+                if (await Task.WhenAny(add, workerTasks).AnyContext() != add)
+                    break;
+                await add.AnyContext();
             }
             // Lets OutputAvailableAsync return false once drained, so workers exit.
             workCollection.CompleteAdding();

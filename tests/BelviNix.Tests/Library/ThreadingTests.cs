@@ -73,6 +73,10 @@ namespace BelviNix.Tests.Library
             Assert.Same(input, result);
             Assert.Equal(input, visited.OrderBy(i => i));
             Assert.Equal(1.0, progress.Values.Last());
+
+            // A visitor that fails in every worker ends the run with its error while elements remain.
+            var failing = new TaskListVisitor<List<int>, int>(l => l, new Step<int, int>(i => throw new FormatException()), 2);
+            await Assert.ThrowsAsync<FormatException>(() => failing.Run(input, CancellationToken.None, progress).WaitAsync(TimeSpan.FromSeconds(10)));
         }
 
         [Fact]
@@ -131,6 +135,18 @@ namespace BelviNix.Tests.Library
             task.Cancel();
             await Task.Delay(300);
             Assert.Equal(0, runs);
+
+            // Scheduled again before the cancelled dispatch has seen its cancellation: one run, and
+            // no second dispatch that finds the task already running.
+            var failures = 0;
+            task.ExceptionOccured += (sender, e) => Interlocked.Increment(ref failures);
+            task.Schedule();
+            task.Cancel();
+            task.Schedule();
+            await WaitUntil(() => runs == 1);
+            await Task.Delay(200);
+            Assert.Equal(1, runs);
+            Assert.Equal(0, failures);
         }
 
         private static async Task WaitUntil(Func<bool> condition)
