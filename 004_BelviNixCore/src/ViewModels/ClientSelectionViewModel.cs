@@ -142,8 +142,7 @@ namespace BelviNix.Core.ViewModels
 			// gone.
 			SearchTask.Cancel();
 
-			// Calls the base with its default argument rather than passing viewFinishing on.
-			base.ViewDestroy();
+			base.ViewDestroy( viewFinishing );
 		}
 
 		public override void ViewAppeared()

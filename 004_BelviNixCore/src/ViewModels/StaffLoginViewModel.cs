@@ -87,9 +87,9 @@ namespace BelviNix.Core.ViewModels
 
             DbActiveStaff lastStaff = GetLastLogin();
 
-            // Runs after Prepare, so a remembered last login overwrites an ID passed in as the
+            // Runs after Prepare; the last login is only a prefill when no ID was passed in as the
             // navigation parameter.
-            if (lastStaff != null)
+            if (lastStaff != null && string.IsNullOrEmpty(StaffId.Value))
                 StaffId.Value = lastStaff.StaffId.ToString();
         }
 

@@ -105,11 +105,14 @@ namespace BelviNix.Core.ViewModels
 
         public override void ViewDestroy(bool viewFinishing = true)
         {
-            _onSyncFinished.Dispose();
+            // A view rebuilt without finishing (e.g. a rotation) registers the sync again in
+            // ViewCreated and still needs its finish event.
+            if (viewFinishing)
+                _onSyncFinished.Dispose();
             // Dropping the handlers stops a running sync from updating a destroyed screen.
             DeregisterSync(_activeSync);
 
-            base.ViewDestroy(true);
+            base.ViewDestroy(viewFinishing);
         }
 
         #endregion

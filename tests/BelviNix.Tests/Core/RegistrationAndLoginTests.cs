@@ -49,6 +49,7 @@ namespace BelviNix.Tests.Core
             Assert.Equal("Anna Meier", user.DisplayName);
             Assert.False(string.IsNullOrEmpty(user.AccessToken));
             Assert.False(await CoreHarness.Get<IAppSettingsService>().RequireFullSync());
+            Assert.Equal(TimeSpan.FromSeconds(30), await CoreHarness.Get<IAppSettingsService>().NetworkTimeout());
             Assert.Single(Directory.GetFiles(Path.Combine(_harness.Folder, "db"), "*1001*"));
 
             var wrong = await Assert.ThrowsAsync<ApiException>(() => CoreHarness.Get<IStaffService>().Authenticate(CoreHarness.StaffId, "wrong"));

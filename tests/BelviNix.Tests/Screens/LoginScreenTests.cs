@@ -59,6 +59,15 @@ namespace BelviNix.Tests.Screens
         [Fact]
         public async Task LoginSynchronisesAndOpensTheClientListWhereSearchFilters()
         {
+            // The sync screen's view is rebuilt while it synchronises, as on a rotation.
+            CoreHarness.Navigation.AfterNavigate += (sender, e) =>
+            {
+                if (e.ViewModel is SyncViewModel sync)
+                {
+                    sync.ViewDestroy(false);
+                    sync.ViewCreated();
+                }
+            };
             var clients = await RegisterAndLogIn();
 
             Assert.Equal(5, clients.Items.Count);

@@ -29,7 +29,7 @@ namespace BelviNix.Core.Preparer.QuestionMatcher
             this._sequenceNumber = sequenceNumber;
             // Letters map from one: 'a' becomes 1 and 'c' becomes 3.
             this._subSequenceNumber = subSequenceNumber - 'a' + 1;
-            Requires(_subSequenceNumber >= 0 && _subSequenceNumber <= 25, "Incorrect value for subSequenceNumber");
+            Requires(_subSequenceNumber >= 1 && _subSequenceNumber <= 26, "Incorrect value for subSequenceNumber");
         }
 
         public bool Matches(BasisFrage rawQuestion, BasisAbklaerung rawAnswer, QuestionnairePrepareParameter parameter)

@@ -91,15 +91,14 @@ namespace BelviNix.Core.Services.Database
                 // label "42".
                 var sLabel = staffId.ToString();
                 var connection = _databaseProvider.GetConnectionByLabel(sLabel);
-                // When the provider already holds a connection for this label, _userConnection is
-                // not replaced and the method returns whatever it held before.
+                // A connection the provider already holds for this label is taken as it is.
                 if (connection == null)
                 {
                     connection = _databaseProvider.SetupConnection(sLabel);
                     await _databaseProvider.ApplySchema(_appSchemaManager.UserManager, sLabel).AnyContext();
-                    var transactionable = new SqliteTransactionable(connection);
-                    _userConnection = new DbConnection(staffId, connection, transactionable);
                 }
+                var transactionable = new SqliteTransactionable(connection);
+                _userConnection = new DbConnection(staffId, connection, transactionable);
 
                 return _userConnection;
             }

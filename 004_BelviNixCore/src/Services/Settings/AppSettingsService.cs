@@ -56,8 +56,7 @@ namespace BelviNix.Core.Services.Settings {
         }
 
         public async Task<TimeSpan> NetworkTimeout() {
-            await Read<double>(AppSettings.Network.Timeout).AnyContext();
-            return TimeSpan.FromSeconds(1000);
+            return TimeSpan.FromSeconds(await Read<double>(AppSettings.Network.Timeout).AnyContext());
         }
         
         public Task SetNetworkTimeout(int timout) {

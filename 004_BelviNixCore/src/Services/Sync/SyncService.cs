@@ -109,10 +109,10 @@ namespace BelviNix.Core.Services.Sync {
                     await _syncChain.Run(param, progress.CancellationToken, progressForwarder).AnyContext();
                 }).AnyContext();
             } catch (ApiException apiException) {
-                // The response is logged before Fail so the body is read while the exception is
-                // still being handled.
-                await OnApiException(apiException).AnyContext();
+                // Failed before the response is logged, so a body that cannot be read still
+                // leaves the sync failed.
                 progress.Fail(apiException);
+                await OnApiException(apiException).AnyContext();
             } catch (Exception exception) {
                 progress.Fail(exception);
             } finally {

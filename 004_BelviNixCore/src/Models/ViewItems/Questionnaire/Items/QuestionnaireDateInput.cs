@@ -186,12 +186,12 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
         public BasisAbklaerung PrepareRawAnswer()
         {
             // Date-time answers are written as "dd.M.yyyy HH:mm" and date answers as "dd.M.yyyy",
-            // for example "05.3.2024 14:30". Parse must keep accepting these formats. A null value
+            // in the invariant culture that Parse reads, for example "05.3.2024 14:30". Parse must keep accepting these formats. A null value
             // writes null.
             if (IsDateTime)
-                Source.Set(RawAnswer, Value.Value?.ToString("dd.M.yyyy HH:mm"));
+                Source.Set(RawAnswer, Value.Value?.ToString("dd.M.yyyy HH:mm", CultureInfo.InvariantCulture));
             else
-                Source.Set(RawAnswer, Value.Value?.ToString("dd.M.yyyy"));
+                Source.Set(RawAnswer, Value.Value?.ToString("dd.M.yyyy", CultureInfo.InvariantCulture));
             return RawAnswer;
         }
         #endregion
