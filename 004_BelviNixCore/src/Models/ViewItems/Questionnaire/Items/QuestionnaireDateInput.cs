@@ -186,8 +186,8 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
         public BasisAbklaerung PrepareRawAnswer()
         {
             // Date-time answers are written as "dd.M.yyyy HH:mm" and date answers as "dd.M.yyyy",
-            // in the invariant culture that Parse reads, for example "05.3.2024 14:30". Parse must keep accepting these formats. A null value
-            // writes null.
+            // in the invariant culture that Parse reads, for example "05.3.2024 14:30". Parse must
+            // keep accepting these formats. A null value writes null.
             if (IsDateTime)
                 Source.Set(RawAnswer, Value.Value?.ToString("dd.M.yyyy HH:mm", CultureInfo.InvariantCulture));
             else
