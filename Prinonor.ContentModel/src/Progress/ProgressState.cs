@@ -16,7 +16,7 @@ namespace Prinonor.ContentModel.Progress
             {
                 // Sub-states are added in units of one step each, so each should itself be between
                 // 0 and 1.
-                var currentStepsProgress = (double)CurrentStep / (double)TotalSteps;
+                var currentStepsProgress = (double)CurrentStep / TotalSteps;
                 if (_subProgress != null)
                 {
                     currentStepsProgress += _subProgress.Where(p => p != null)
