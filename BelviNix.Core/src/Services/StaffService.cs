@@ -188,8 +188,8 @@ namespace BelviNix.Core.Services
 
         public async Task<Models.Database.Staff> GetStaffById(long id)
         {
-            var connection = await GetCurrentUser();
-            return await connection.Connection.RunInTransaction(conn => conn.GetAsync<Models.Database.Staff>(id));
+            var activeStaff = await GetCurrentUser();
+            return await activeStaff.Connection.RunInTransaction(conn => conn.GetAsync<Models.Database.Staff>(id));
         }
 
         public Task<Dictionary<long, DbActiveStaff>> LoadLoginData()

@@ -34,9 +34,7 @@ namespace BelviNix.Core.Services.Password {
             }
             
             var uniqueDeviceId = _deviceInfoProvider.UniqueDeviceId;
-            var clearPassword = _cryptService.SimpleDecryptWithPassword(_storedPassword, uniqueDeviceId);
-            
-            return clearPassword;
+            return _cryptService.SimpleDecryptWithPassword(_storedPassword, uniqueDeviceId);
         }
 
         /// <summary>

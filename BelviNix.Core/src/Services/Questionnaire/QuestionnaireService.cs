@@ -49,9 +49,9 @@ namespace BelviNix.Core.Services.Questionnaire
         {
             // Reads whether answers already exist for this patient and type; that decides which
             // assessments the query lists.
-            var existingAnswers = new QuestionnaireFilledStateQuery(new QuestionnaireTableMapping(c, questionnaireType), patientId);
-            var loadNew = await existingAnswers.Execute(c).AnyContext();
-            var query = new QuestionnaireAssessementQuery(!loadNew.Existing);
+            var existingAnswersQuery = new QuestionnaireFilledStateQuery(new QuestionnaireTableMapping(c, questionnaireType), patientId);
+            var filledState = await existingAnswersQuery.Execute(c).AnyContext();
+            var query = new QuestionnaireAssessementQuery(!filledState.Existing);
             return await query.Execute(c).AnyContext();
         }
 
@@ -81,8 +81,7 @@ namespace BelviNix.Core.Services.Questionnaire
                         ? QuestionnaireState.Locked
                         : QuestionnaireState.Existing;
 
-            var questionnaire = new SelectableQuestionnaire { State = state, Type = questionnaireType, Version = version };
-            return questionnaire;
+            return new SelectableQuestionnaire { State = state, Type = questionnaireType, Version = version };
         }
 
         public async Task<List<SelectableQuestionnaire>> LoadSelectableQuestionnaires(long patientId)
@@ -103,9 +102,9 @@ namespace BelviNix.Core.Services.Questionnaire
         public async Task<RawQuestionnaire> LoadQuestionnaire(QuestionnaireType questionnaireType)
         {
             var active = await _staffService.GetCurrentUser().AnyContext();
-            var abklaerungen = await active.Connection.RunInTransaction(c => LoadQuestionnaireInternal(c, questionnaireType)).AnyContext();
+            var questions = await active.Connection.RunInTransaction(c => LoadQuestionnaireInternal(c, questionnaireType)).AnyContext();
 
-            return new RawQuestionnaire(abklaerungen, questionnaireType);
+            return new RawQuestionnaire(questions, questionnaireType);
         }
 
         private static Task<List<BasisFrage>> LoadQuestionnaireInternal(SQLiteAsyncConnectionExt c, QuestionnaireType questionnaireType)

@@ -79,18 +79,18 @@ namespace BelviNix.Core.Services.Sync
                 var i = 0;
                 return new List<RaiMdsFrage>
                 {
-                    new RaiMdsFrage {Id = -1, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = 3, Laufnr = i, SubLaufnr = 0, Ueberschrift = "Name"},
+                    new RaiMdsFrage {Id = -1, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = QuestionType.SingleLineText, Laufnr = i, SubLaufnr = 0, Ueberschrift = "Name"},
                     new RaiMdsFrage { Id = 0, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = QuestionType.TextOutput, Laufnr = ++i, SubLaufnr = 0, Ueberschrift = "Nur Output"},
-                    new RaiMdsFrage {Id = 1, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = 3, Laufnr = ++i, SubLaufnr = 0, Ueberschrift = "Name"},
-                    new RaiMdsFrage {Id = 2, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = 1, Laufnr = ++i, SubLaufnr = 0, Ueberschrift = "Beginn der Dokumentation"},
-                    new RaiMdsFrage {Id = 3, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = 4, Laufnr = ++i, SubLaufnr = 0, Raster = 5, Inhalt = "1=Erste Beurteilung,2=Periodische Beurteilung,3=Signifikante Statusveränderung,4=Korrektur,5=Andere", Ueberschrift = "Beurteilungsgrund"},
-                    new RaiMdsFrage {Id = 4, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = 4, Laufnr = i, SubLaufnr = 1, Raster = 6, Inhalt = "1=Allein,2=Mit Partner,3=Mit Partner und anderen (Kinder/Eltern/Freunde),4=Mit Kindern ohne Partner,5=Mit anderen Verwandten,6=In Gruppe mit Nichtverwandten", Ueberschrift = "Mit wem lebt die Klientin zusammen zum Zeitpunkt des Spitex-Einsatzes?"},
-                    new RaiMdsFrage {Id = 5, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = 4, Laufnr = i, SubLaufnr = 2, Raster = 5, Inhalt = "1=Privathaus/Wohnung/Alters-Wohnung (ohne vorhergehenden Spitex-Einsatz),2=Privathaus/Wohnung/Alters-Wohnung (mit vorhergehenden Spitex-Einsatz),3=Betreutes Wohnen mit Dienstleistungen,4=Alters-/Pfelege-/Krankenheim,5=Anderer Ort", Ueberschrift = "Wo lebt die Klientin zum Zeitpunkt des Spitex-Einsatzes?"},
-                    new RaiMdsFrage {Id = 6, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = 3, Laufnr = i, Item = "I", Ueberschrift = "Individuelle Präzisierungen"},
+                    new RaiMdsFrage {Id = 1, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = QuestionType.SingleLineText, Laufnr = ++i, SubLaufnr = 0, Ueberschrift = "Name"},
+                    new RaiMdsFrage {Id = 2, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = QuestionType.Float, Laufnr = ++i, SubLaufnr = 0, Ueberschrift = "Beginn der Dokumentation"},
+                    new RaiMdsFrage {Id = 3, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = QuestionType.RadioButton, Laufnr = ++i, SubLaufnr = 0, Raster = 5, Inhalt = "1=Erste Beurteilung,2=Periodische Beurteilung,3=Signifikante Statusveränderung,4=Korrektur,5=Andere", Ueberschrift = "Beurteilungsgrund"},
+                    new RaiMdsFrage {Id = 4, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = QuestionType.RadioButton, Laufnr = i, SubLaufnr = 1, Raster = 6, Inhalt = "1=Allein,2=Mit Partner,3=Mit Partner und anderen (Kinder/Eltern/Freunde),4=Mit Kindern ohne Partner,5=Mit anderen Verwandten,6=In Gruppe mit Nichtverwandten", Ueberschrift = "Mit wem lebt die Klientin zusammen zum Zeitpunkt des Spitex-Einsatzes?"},
+                    new RaiMdsFrage {Id = 5, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = QuestionType.RadioButton, Laufnr = i, SubLaufnr = 2, Raster = 5, Inhalt = "1=Privathaus/Wohnung/Alters-Wohnung (ohne vorhergehenden Spitex-Einsatz),2=Privathaus/Wohnung/Alters-Wohnung (mit vorhergehenden Spitex-Einsatz),3=Betreutes Wohnen mit Dienstleistungen,4=Alters-/Pfelege-/Krankenheim,5=Anderer Ort", Ueberschrift = "Wo lebt die Klientin zum Zeitpunkt des Spitex-Einsatzes?"},
+                    new RaiMdsFrage {Id = 6, Bereich = "A", BereichBez = "Datum und Beurteilungsgrund", Fragetyp = QuestionType.SingleLineText, Laufnr = i, Item = "I", Ueberschrift = "Individuelle Präzisierungen"},
                     new RaiMdsFrage {Id = 1100, Bereich = "L", BereichBez = "Ernährung/Flüssigkeitsstatus", Fragetyp = QuestionType.TextOutput, Ueberschrift = "Grösse und Gewicht", Laufnr = i = 1, SubLaufnr = 0},
-                    new RaiMdsFrage {Id = 1101, Bereich = "L", BereichBez = "Ernährung/Flüssigkeitsstatus", Fragetyp = 1, Ueberschrift = "Grösse in cm", Laufnr = i, SubLaufnr = 1},
-                    new RaiMdsFrage {Id = 1102, Bereich = "L", BereichBez = "Ernährung/Flüssigkeitsstatus", Fragetyp = 1, Ueberschrift = "Gewicht in kg", Laufnr = i, SubLaufnr = 2},
-                    new RaiMdsFrage {Id = 1500, Bereich = "P", BereichBez = "Medikamente", Fragetyp = 1, Ueberschrift = "Anzahl Medikamente - Anzahl Medikamente (verschiedene Substanzgruppen) (verordnete und Selbstmedikation), die in den letzten 7 Tagen verarbreicht wurden", Laufnr = i = 1, SubLaufnr = 0},
+                    new RaiMdsFrage {Id = 1101, Bereich = "L", BereichBez = "Ernährung/Flüssigkeitsstatus", Fragetyp = QuestionType.Float, Ueberschrift = "Grösse in cm", Laufnr = i, SubLaufnr = 1},
+                    new RaiMdsFrage {Id = 1102, Bereich = "L", BereichBez = "Ernährung/Flüssigkeitsstatus", Fragetyp = QuestionType.Float, Ueberschrift = "Gewicht in kg", Laufnr = i, SubLaufnr = 2},
+                    new RaiMdsFrage {Id = 1500, Bereich = "P", BereichBez = "Medikamente", Fragetyp = QuestionType.Float, Ueberschrift = "Anzahl Medikamente - Anzahl Medikamente (verschiedene Substanzgruppen) (verordnete und Selbstmedikation), die in den letzten 7 Tagen verarbreicht wurden", Laufnr = i = 1, SubLaufnr = 0},
                 };
             }
         }
@@ -102,9 +102,9 @@ namespace BelviNix.Core.Services.Sync
                 var i = 0;
                 return new List<RaiMhFrage>
                 {
-                    new RaiMhFrage{Id = 1400, Bereich = "O", BereichBez = "Helfer", Fragetyp = 1, Ueberschrift = "Variable Anzahl Helfer", Laufnr = i = 2, SubLaufnr = 0},
-                    new RaiMhFrage {Id = 1401, Bereich = "O", BereichBez = "Helfer", Fragetyp = 3, Ueberschrift = "Helfer Vorname", Laufnr = i, SubLaufnr = 1},
-                    new RaiMhFrage {Id = 1402, Bereich = "O", BereichBez = "Helfer", Fragetyp = 3, Ueberschrift = "Helfer Nachname", Laufnr = i, SubLaufnr = 2},
+                    new RaiMhFrage{Id = 1400, Bereich = "O", BereichBez = "Helfer", Fragetyp = QuestionType.Float, Ueberschrift = "Variable Anzahl Helfer", Laufnr = i = 2, SubLaufnr = 0},
+                    new RaiMhFrage {Id = 1401, Bereich = "O", BereichBez = "Helfer", Fragetyp = QuestionType.SingleLineText, Ueberschrift = "Helfer Vorname", Laufnr = i, SubLaufnr = 1},
+                    new RaiMhFrage {Id = 1402, Bereich = "O", BereichBez = "Helfer", Fragetyp = QuestionType.SingleLineText, Ueberschrift = "Helfer Nachname", Laufnr = i, SubLaufnr = 2},
                 };
             }
         }

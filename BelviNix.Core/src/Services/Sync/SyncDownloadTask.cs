@@ -38,7 +38,7 @@ namespace BelviNix.Core.Services.Sync
                 // sent.
                 parameter.HttpClient.AddAuthHeader(staff.AccessToken);
 
-                var httpProvider = parameter.HttpClient;
+                var httpClient = parameter.HttpClient;
 
                 var fullSync = await parameter.AppSettingsService
                     .RequireFullSync()
@@ -57,7 +57,7 @@ namespace BelviNix.Core.Services.Sync
 
                 parameter.SyncProgress.UpdateProgressText("sync_message_download");
 
-                parameter.Downloaded = await DownloadData(httpProvider, fullSync)
+                parameter.Downloaded = await DownloadData(httpClient, fullSync)
                     .AnyContext();
                 // Set only after the download returns; a failed request throws before this line
                 // and leaves it false.

@@ -46,7 +46,7 @@ namespace BelviNix.Core.Services.Sync
             CreateQuestionnaireTask<RaiAbklaerungMh, Guid>(tasks, parameter, downloaded.AnswersMh);
 
             // Lists that were null or empty add no worker, so this list may be shorter than the
-            // twelve calls above, or empty.
+            // eleven calls above, or empty.
             parameter.DownloadTasks = tasks;
 
             return Task.FromResult(parameter);

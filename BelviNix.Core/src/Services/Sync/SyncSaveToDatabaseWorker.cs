@@ -37,8 +37,8 @@ namespace BelviNix.Core.Services.Sync
         public async Task Execute(CancellationToken ct, IProgress<ProgressState> progress)
         {
             // Three progress steps: routing the items, flushing deletes, flushing saves.
-            var settings = new SteppedProgress(3, progress);
-            settings.Start();
+            var steps = new SteppedProgress(3, progress);
+            steps.Start();
 
             IStreamedSqlOperation<T> delete = CreateDeleteCommand();
             var save = new SqlStreamedInsert<T>(_syncParameter.Connection, InsertType.InsertOrReplace);
@@ -49,21 +49,21 @@ namespace BelviNix.Core.Services.Sync
                 // ReSharper disable once PossibleNullReferenceException
                 await (entity.Codtr == _deletionCode
                             ? delete
-                            : (IStreamedSqlOperation<T>) save)
+                            : save)
                     .Push(entity)
                     .AnyContext();
             }
 
-            settings.Next();
+            steps.Next();
             // Deletes are flushed before saves, so an id present in both lists ends up saved.
             await delete.Flush()
                 .AnyContext();
 
-            settings.Next();
+            steps.Next();
             await save.Flush()
                 .AnyContext();
 
-            settings.Next();
+            steps.Next();
         }
 
         private IStreamedSqlOperation<T> CreateDeleteCommand()

@@ -80,7 +80,7 @@ namespace BelviNix.Core.Services.Sync
 
         private async Task<SyncUpload> GetDataToSend(SyncParameter parameter)
         {
-            var toSend = new SyncUpload
+            return new SyncUpload
             {
                 AnswersAdmin = await LoadData<RaiAbklaerungAdmin>(parameter.Connection)
                     .AnyContext(),
@@ -91,8 +91,6 @@ namespace BelviNix.Core.Services.Sync
                 AnswersMh = await LoadData<RaiAbklaerungMh>(parameter.Connection)
                     .AnyContext()
             };
-
-            return toSend;
         }
 
         private Task<List<T>> LoadData<T>(SQLiteAsyncConnectionExt connection)
