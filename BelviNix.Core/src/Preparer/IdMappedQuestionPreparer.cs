@@ -42,9 +42,9 @@ namespace BelviNix.Core.Preparer
 
         public IEnumerable<IQuestionnaireEntryBlueprint> Prepare(BasisFrage rawQuestion, BasisAbklaerung rawAnswer, QuestionnairePrepareParameter parameter)
         {
-            if (_preparerMapping.TryGetValue(rawQuestion.Id, out var result))
+            if (_preparerMapping.TryGetValue(rawQuestion.Id, out var preparer))
             {
-                return result.Prepare(rawQuestion, rawAnswer, parameter);
+                return preparer.Prepare(rawQuestion, rawAnswer, parameter);
             }
 
             return null;

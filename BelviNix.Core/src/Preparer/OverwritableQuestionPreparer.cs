@@ -24,10 +24,10 @@ namespace BelviNix.Core.Preparer
             {
                 // ToList runs a lazy result now, so the returned list is fixed and its items are
                 // only created once.
-                var blueprint = preparer.Prepare(rawQuestion, rawAnswer, parameter)?.ToList();
-                if (blueprint != null)
+                var blueprints = preparer.Prepare(rawQuestion, rawAnswer, parameter)?.ToList();
+                if (blueprints != null)
                 {
-                    return blueprint;
+                    return blueprints;
                 }
             }
             return null;

@@ -12,14 +12,14 @@ namespace BelviNix.Core.Preparer
     /// </summary>
     class QuestionCustomizerPreparer : IQuestionPreparer, IEnumerable<(IQuestionMatcher Matcher, IQuestionPreparer Preparer)>
     {
-        public void Add((IQuestionMatcher matcher, IQuestionPreparer preparer) matcher)
+        public void Add((IQuestionMatcher matcher, IQuestionPreparer preparer) entry)
         {
-            _matchers.Add(matcher);
+            _matchers.Add(entry);
         }
 
         // The two-argument forms let the preparers use "{ matcher, preparer }" initializers.
         public void Add(IQuestionMatcher matcher, IQuestionPreparer preparer) => this[matcher] = preparer;
-        public void Add((string location, string text) matcher, IQuestionPreparer preparer) => this[matcher] = preparer;
+        public void Add((string item, string icode) matcher, IQuestionPreparer preparer) => this[matcher] = preparer;
         public void Add(string matcher, IQuestionPreparer preparer) => this[matcher] = preparer;
 
         /// <summary>
@@ -30,8 +30,8 @@ namespace BelviNix.Core.Preparer
             set => Add((matcher, value));
         }
 
-        public IQuestionPreparer this[(string location, string text) matcher] {
-            set => Add((new SpecialCaseQuestionMatcher(matcher.location, matcher.text), value));
+        public IQuestionPreparer this[(string item, string icode) matcher] {
+            set => Add((new SpecialCaseQuestionMatcher(matcher.item, matcher.icode), value));
         }
 
         public IQuestionPreparer this[string matcher] {

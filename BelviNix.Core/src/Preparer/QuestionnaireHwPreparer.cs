@@ -106,7 +106,6 @@ namespace BelviNix.Core.Preparer
             {
                 rawAnswer.Extension1 = parameter.Patient.Firstname;
                 rawAnswer.Extension2 = parameter.Patient.Lastname;
-                rawAnswer.Fallnummer = rawAnswer.Fallnummer;
             }
         }
 

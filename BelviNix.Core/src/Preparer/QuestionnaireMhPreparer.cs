@@ -133,8 +133,8 @@ namespace BelviNix.Core.Preparer
         }
 
         /// <summary>
-        /// True when any group matcher accepts the question, for example an item ending in "O2"
-        /// with an icode ending in "iP1".
+        /// True when any group matcher accepts the question, for example an item starting with "O2"
+        /// with an icode starting with "iP1".
         /// </summary>
         protected override bool IsQuestionInGroup(BasisFrage rawQuestion)
         {

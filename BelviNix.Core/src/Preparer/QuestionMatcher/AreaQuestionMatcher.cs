@@ -23,12 +23,12 @@ namespace BelviNix.Core.Preparer.QuestionMatcher
             this._subSequenceNumber = subSequenceNumber;
         }
 
-        public AreaQuestionMatcher(string area, int sequenceNumber, char subSequenceNumber)
+        public AreaQuestionMatcher(string area, int sequenceNumber, char subSequenceLetter)
         {
             this._area = area;
             this._sequenceNumber = sequenceNumber;
             // Letters map from one: 'a' becomes 1 and 'c' becomes 3.
-            this._subSequenceNumber = subSequenceNumber - 'a' + 1;
+            this._subSequenceNumber = subSequenceLetter - 'a' + 1;
             Requires(_subSequenceNumber >= 1 && _subSequenceNumber <= 26, "Incorrect value for subSequenceNumber");
         }
 

@@ -10,7 +10,7 @@ namespace BelviNix.Core.Preparer.QuestionMatcher
     {
         public bool Matches(BasisFrage rawQuestion)
         {
-            return rawQuestion.GetContentType() == ContentType.RasterAndText && rawQuestion.Fragetyp == 4;
+            return rawQuestion.GetContentType() == ContentType.RasterAndText && rawQuestion.Fragetyp == QuestionType.RadioButton;
         }
     }
 }

@@ -15,9 +15,9 @@ namespace BelviNix.Core.Preparer.QuestionMatcher
 
         public bool Matches(BasisFrage rawQuestion)
         {
-            return rawQuestion.Item?.EndsWith("I") == true
+            return rawQuestion.Item?.EndsWith(Constants.Questionnaire.ItemEndingForDetailedDefinition) == true
                 && rawQuestion.Fragetyp.HasValue
-                && rawQuestion.Fragetyp.Value == 3;
+                && rawQuestion.Fragetyp.Value == QuestionType.SingleLineText;
         }
     }
 }
