@@ -80,10 +80,9 @@ namespace BelviNix.Core.ViewModels
         protected override async Task InitViewModelAsync()
         {
             await base.InitViewModelAsync().AnyContext();
-            // The local shadows the field; the field is only assigned once loading has finished,
-            // so until then GetStaffName reports every ID as unknown.
-            Dictionary<long, DbActiveStaff> _staffData = await _staffService.LoadLoginData().AnyContext();
-            this._staffData = _staffData;
+            // The field is only assigned once loading has finished, so until then GetStaffName
+            // reports every ID as unknown.
+            _staffData = await _staffService.LoadLoginData().AnyContext();
 
             DbActiveStaff lastStaff = GetLastLogin();
 

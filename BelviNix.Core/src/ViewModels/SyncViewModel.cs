@@ -155,9 +155,9 @@ namespace BelviNix.Core.ViewModels
                 _activeSync = null;
         }
 
-        private void OnSyncFinished(SyncFinishedEvent obj)
+        private void OnSyncFinished(SyncFinishedEvent finishedEvent)
         {
-            SyncProgress sync = obj.Progress;
+            SyncProgress sync = finishedEvent.Progress;
 
             // Finish events from other or replaced syncs are ignored.
             if (sync != _activeSync)
@@ -169,16 +169,16 @@ namespace BelviNix.Core.ViewModels
                 NavigateAfterFinish().FireAndForget();
             }
             else
-                OnSyncError(obj).FireAndForget();
+                OnSyncError(finishedEvent).FireAndForget();
 
             // Deregistering after the error handling has started keeps a sync registered by the
             // re-login, because that one is a different instance.
             DeregisterSync(sync);
         }
 
-        private async Task OnSyncError(SyncFinishedEvent obj)
+        private async Task OnSyncError(SyncFinishedEvent finishedEvent)
         {
-            Exception e = obj.Progress.Exception;
+            Exception e = finishedEvent.Progress.Exception;
             ErrorText.Value = TextSource.GetText(ErrorLogger.GetErrorKey(e));
             CancelButtonVisible.Value = true;
 
@@ -186,8 +186,8 @@ namespace BelviNix.Core.ViewModels
             {
                 // On 401 the user logs in again in a popup; only a LoggedIn result starts a new
                 // sync, and any other result leaves the error and the cancel button showing.
-                var latResult = await _navigationService.Navigate<StaffLoginPopupViewModel, StaffLoginPopupViewModel.Result>().AnyContext();
-                if (latResult == StaffLoginPopupViewModel.Result.LoggedIn)
+                var loginResult = await _navigationService.Navigate<StaffLoginPopupViewModel, StaffLoginPopupViewModel.Result>().AnyContext();
+                if (loginResult == StaffLoginPopupViewModel.Result.LoggedIn)
                 {
                     var synchronization = _syncService.RequestSynchronization();
                     RegisterForSync(synchronization);

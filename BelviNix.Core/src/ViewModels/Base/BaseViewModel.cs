@@ -52,9 +52,7 @@ namespace BelviNix.Core.ViewModels.Base
             // first use; later culture changes are not picked up.
             if (!_languageInitialized)
             {
-                CultureInfo cultureInfo = CultureInfo.CurrentCulture;
-                IMvxTextProviderBuilder textProviderBuilder = Mvx.IoCProvider.Resolve<IMvxTextProviderBuilder>();
-                textProviderBuilder.LoadResources(cultureInfo.Name);
+                Mvx.IoCProvider.Resolve<IMvxTextProviderBuilder>().LoadResources(CultureInfo.CurrentCulture.Name);
                 _languageInitialized = true;
             }
         }

@@ -11,15 +11,15 @@ namespace BelviNix.Core.ViewModels.Questionnare
     {
         public static string GetTranslationKey(QuestionnaireType type, int version)
         {
-            return version == 3 ? GetQuestionnaireAdminTitleV3(type) : GetQuestionnaireAdminTitleV2(type);
+            return version == 3 ? GetTitleKeyV3(type) : GetTitleKeyV2(type);
         }
 
         public static string GetShortTranslationKey(QuestionnaireType type, int version)
         {
-            return version == 3 ? GetQuestionnaireAdminTitleShortV3(type) : GetQuestionnaireAdminTitleShortV2(type);
+            return version == 3 ? GetShortTitleKeyV3(type) : GetShortTitleKeyV2(type);
         }
 
-        private static string GetQuestionnaireAdminTitleV2(QuestionnaireType type)
+        private static string GetTitleKeyV2(QuestionnaireType type)
         {
             switch (type)
             {
@@ -44,7 +44,7 @@ namespace BelviNix.Core.ViewModels.Questionnare
             }
         }
 
-        private static string GetQuestionnaireAdminTitleV3(QuestionnaireType type)
+        private static string GetTitleKeyV3(QuestionnaireType type)
         {
             switch (type)
             {
@@ -65,7 +65,7 @@ namespace BelviNix.Core.ViewModels.Questionnare
             }
         }
 
-        private static string GetQuestionnaireAdminTitleShortV2(QuestionnaireType type)
+        private static string GetShortTitleKeyV2(QuestionnaireType type)
         {
             switch (type)
             {
@@ -86,7 +86,7 @@ namespace BelviNix.Core.ViewModels.Questionnare
             }
         }
 
-        private static string GetQuestionnaireAdminTitleShortV3(QuestionnaireType type)
+        private static string GetShortTitleKeyV3(QuestionnaireType type)
         {
             switch (type)
             {
