@@ -139,9 +139,7 @@ namespace BelviNix.Droid
 
         protected override IMvxAndroidViewPresenter CreateViewPresenter()
         {
-            var presenter = new MvxAppCompatViewPresenter(AndroidViewAssemblies);
-
-            return presenter;
+            return new MvxAppCompatViewPresenter(AndroidViewAssemblies);
         }
 
         protected override IMvxAndroidViewsContainer CreateViewsContainer(Context applicationContext)
