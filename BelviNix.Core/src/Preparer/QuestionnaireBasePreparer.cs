@@ -86,7 +86,7 @@ namespace BelviNix.Core.Preparer
             {
                 switch (candidate)
                 {
-                    case QuestionnaireDiagnosticGroup.Blueprint diagnosticGroup when diagnosticGroup.SubQuestions.Any(m => m.Matches(rawQuestion)):
+                    case QuestionnaireDiagnosticGroup.Blueprint diagnosticGroup when diagnosticGroup.SubQuestionMatchers.Any(m => m.Matches(rawQuestion)):
                         diagnosticGroup.AddQuestionBlueprints(blueprints);
                         return true;
                     case QuestionnaireChoiceGroup.Blueprint choiceGroup when choiceGroup.SubQuestionMatcher?.Matches(rawQuestion) == true:

@@ -198,8 +198,7 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
 
         public void SetAnswerValue(String value)
         {
-            var answer = RawAnswer;
-            Source.Set(answer, value);
+            Source.Set(RawAnswer, value);
         }
     }
 }

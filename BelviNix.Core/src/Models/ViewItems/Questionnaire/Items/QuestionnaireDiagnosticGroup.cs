@@ -32,11 +32,11 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
         /// Attaches the handler before the first evaluation, so an answer that is already stored
         /// decides whether the dependent field is shown at build time.
         /// </summary>
-        private void Build(QuestionnaireRadioButton mainQuestion, QuestionnaireTextInput depend)
+        private void Build(QuestionnaireRadioButton mainQuestion, QuestionnaireTextInput dependentQuestion)
         {
             MainQuestion = mainQuestion;
             MainQuestion.Value.ImmediateChanged += OnFieldsChanged;
-            _dependentQuestion = depend;
+            _dependentQuestion = dependentQuestion;
 
             Add(MainQuestion);
             OnFieldsChanged(null, null);
@@ -70,7 +70,7 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
         public class Blueprint : IQuestionnaireEntryBlueprint
         {
             public QuestionnaireRadioButton.Blueprint MainQuestion { get; }
-            public List<IQuestionMatcher> SubQuestions { get; } = new List<IQuestionMatcher>();
+            public List<IQuestionMatcher> SubQuestionMatchers { get; } = new List<IQuestionMatcher>();
             public List<IQuestionnaireEntryBlueprint> QuestionBlueprints = new List<IQuestionnaireEntryBlueprint>();
 
             private BasisFrage _rawQuestion;
@@ -81,7 +81,7 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
                 _rawQuestion = rawQuestion;
                 MainQuestion = mainQuestion;
                 // The group has exactly one sub-question matcher.
-                SubQuestions.Add(subQuestionMatcher); //only one in that case
+                SubQuestionMatchers.Add(subQuestionMatcher); //only one in that case
             }
 
             internal void AddQuestionBlueprints(IEnumerable<IQuestionnaireEntryBlueprint> questions)

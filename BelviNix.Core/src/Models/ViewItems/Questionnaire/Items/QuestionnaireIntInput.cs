@@ -48,15 +48,13 @@ namespace BelviNix.Core.Models.ViewItems.Questionnaire.Items
         public BasisAbklaerung RawAnswer { get; }
         public BasisAbklaerung PrepareRawAnswer()
         {
-            BasisAbklaerung answer = RawAnswer;
             // Stores the entered text unchanged.
-            Source.Set(answer, Value.Value);
-            return answer;
+            Source.Set(RawAnswer, Value.Value);
+            return RawAnswer;
         }
         public void SetAnswerValue(String value)
         {
-            BasisAbklaerung answer = RawAnswer;
-            Source.Set(answer, value);
+            Source.Set(RawAnswer, value);
         }
         #endregion
 
